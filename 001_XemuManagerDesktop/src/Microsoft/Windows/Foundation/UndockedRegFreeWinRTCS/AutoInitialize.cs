@@ -1,0 +1,16 @@
+/*
+ * Points the Windows App runtime base-directory variable at the app's folder, then asks the
+ * runtime to load.
+ */
+namespace Microsoft.Windows.Foundation.UndockedRegFreeWinRTCS
+{
+    internal class AutoInitialize
+    {
+        internal static void AccessWindowsAppSDK()
+        {
+            Environment.SetEnvironmentVariable("MICROSOFT_WINDOWSAPPRUNTIME_BASE_DIRECTORY", AppContext.BaseDirectory);
+
+            NativeMethods.WindowsAppRuntime_EnsureIsLoaded();
+        }
+    }
+}
