@@ -82,6 +82,11 @@ public class XemuInstaller(IDownloader downloader, IGitHubReleaseManager release
             return;
 
         // Overwriting replaces an executable left by an earlier install.
-        File.Move(download, Path.Combine(installDirectory, platform.Executable), overwrite: true);
+        string executable = Path.Combine(installDirectory, platform.Executable);
+        File.Move(download, executable, overwrite: true);
+        // A downloaded file has no run bit, and outside Windows the launch needs it.
+        if (!OperatingSystem.IsWindows())
+            File.SetUnixFileMode(executable, File.GetUnixFileMode(executable)
+                | UnixFileMode.UserExecute | UnixFileMode.GroupExecute | UnixFileMode.OtherExecute);
     }
 }
