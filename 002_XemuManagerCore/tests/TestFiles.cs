@@ -1,9 +1,21 @@
+using System.Net;
+using System.Net.Sockets;
+using System.Runtime.InteropServices;
 using System.Text;
+using Microsoft.Extensions.Options;
+using XemuManager.Core.DownloadManager.Downloader;
+using XemuManager.Core.DownloadManager.FileDownloader;
+using XemuManager.Core.DownloadManager.ReleaseManager;
+using XemuManager.Core.Xemu;
+using XemuManager.Stubs;
 using XemuManager.Core.LibraryManager;
 
 namespace XemuManager.Core.Tests;
 
-/// <summary>A temporary folder per test, with the library database and disc images inside.</summary>
+/// <summary>
+/// A temporary folder per test, with the library database and disc images inside, and the
+/// stand-in emulator and release server.
+/// </summary>
 public class TestFiles : IDisposable
 {
     public string Root { get; } = Directory.CreateTempSubdirectory("xemumanager-").FullName;
@@ -54,7 +66,34 @@ public class TestFiles : IDisposable
         return path;
     }
 
-    public void Dispose()
+    public static readonly string StubXemu = Path.Combine(AppContext.BaseDirectory, "xemu");
+
+    public static string LinuxAsset =>
+        $"xemu-0.8.92-{(RuntimeInformation.OSArchitecture == Architecture.Arm64 ? "aarch64" : "x86_64")}.AppImage";
+
+    /// <summary>The stand-in server on a free loopback port, with a client whose base address is it.</summary>
+    public static (ReleaseServer Server, HttpClient Http) Serve(string root)
+    {
+        var probe = new TcpListener(IPAddress.Loopback, 0);
+        probe.Start();
+        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
+        probe.Stop();
+        return (new ReleaseServer(root, port), new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") });
+    }
+
+    /// <summary>The stand-in emulator as an installed xemu, without its version record.</summary>
+    public static void InstallStub(string installDirectory)
+    {
+        Directory.CreateDirectory(installDirectory);
+        File.Copy(StubXemu, Path.Combine(installDirectory, "xemu"));
+        File.SetUnixFileMode(Path.Combine(installDirectory, "xemu"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+    }
+
+    public static XemuInstaller Installer(HttpClient http, string installDirectory, string repo = "xemu") =>
+        new(new ReleaseDownloader(new GitHubReleaseManager(http), new HttpFileDownloader(http)), new GitHubReleaseManager(http),
+            Options.Create(new XemuOptions { InstallDirectory = installDirectory, Release = { Owner = "xemu-project", Repo = repo } }));
+
+    public virtual void Dispose()
     {
         Microsoft.Data.Sqlite.SqliteConnection.ClearAllPools();
         Directory.Delete(Root, recursive: true);

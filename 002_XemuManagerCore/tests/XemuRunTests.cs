@@ -1,7 +1,4 @@
 using System.IO.Compression;
-using System.Net;
-using System.Net.Sockets;
-using System.Runtime.InteropServices;
 using Microsoft.Extensions.Options;
 using XemuManager.Core.DownloadManager.Downloader;
 using XemuManager.Core.DownloadManager.Exceptions;
@@ -9,32 +6,12 @@ using XemuManager.Core.DownloadManager.FileDownloader;
 using XemuManager.Core.DownloadManager.ReleaseManager;
 using XemuManager.Core.LibraryManager;
 using XemuManager.Core.Xemu;
-using XemuManager.Stubs;
 
 namespace XemuManager.Core.Tests;
 
 /// <summary>Installs from the stand-in release server and launches the stand-in emulator.</summary>
 public class XemuRunTests : TestFiles
 {
-    public static readonly string StubXemu = Path.Combine(AppContext.BaseDirectory, "xemu");
-
-    public static string LinuxAsset =>
-        $"xemu-0.8.92-{(RuntimeInformation.OSArchitecture == Architecture.Arm64 ? "aarch64" : "x86_64")}.AppImage";
-
-    /// <summary>The stand-in server on a free loopback port, with a client whose base address is it.</summary>
-    public static (ReleaseServer Server, HttpClient Http) Serve(string root)
-    {
-        var probe = new TcpListener(IPAddress.Loopback, 0);
-        probe.Start();
-        var port = ((IPEndPoint)probe.LocalEndpoint).Port;
-        probe.Stop();
-        return (new ReleaseServer(root, port), new HttpClient { BaseAddress = new Uri($"http://127.0.0.1:{port}/") });
-    }
-
-    public static XemuInstaller Installer(HttpClient http, string installDirectory, string repo = "xemu") =>
-        new(new ReleaseDownloader(new GitHubReleaseManager(http), new HttpFileDownloader(http)), new GitHubReleaseManager(http),
-            Options.Create(new XemuOptions { InstallDirectory = installDirectory, Release = { Owner = "xemu-project", Repo = repo } }));
-
     [Fact]
     public async Task InstallTakesTheNewestReleaseForThisComputer()
     {
@@ -75,9 +52,7 @@ public class XemuRunTests : TestFiles
     [Fact]
     public async Task RunnerLaunchesOneGameAndKeepsItsPlayRecord()
     {
-        Directory.CreateDirectory(PathOf("xemu"));
-        File.Copy(StubXemu, PathOf("xemu", "xemu"));
-        File.SetUnixFileMode(PathOf("xemu", "xemu"), UnixFileMode.UserRead | UnixFileMode.UserExecute);
+        InstallStub(PathOf("xemu"));
         var options = Options.Create(new XemuOptions { InstallDirectory = PathOf("xemu") });
         var profiles = new GameProfileStore(Database);
         var runner = new GameRunner(new XemuLauncher(options), new XemuConfig(options, Database), profiles);
