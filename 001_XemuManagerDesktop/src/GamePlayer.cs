@@ -1,7 +1,7 @@
 /*
  * Starts a game only after the checks in CanStartAsync pass. Those checks refuse when the emulator
  * is already running, the image file is gone, or no emulator is installed. They ask for
- * confirmation when the image format is not Other or when system files are missing. After starting
+ * confirmation when the image is not a plain XISO or when system files are missing. After starting
  * the runner, PlayAsync waits at most five seconds: an early exit with a nonzero code is reported,
  * and any exception becomes an alert.
  */
@@ -51,7 +51,7 @@ public class GamePlayer(GameRunner runner, XemuInstaller installer, XemuConfig c
 
         // Cancelling either confirmation stops the start, and the checks run in this order, so a
         // refusal comes first.
-        if (game.ImageType != ImageFormat.Other && !await AskAsync(
+        if (game.ImageType != ImageType.Xiso && !await AskAsync(
             Loc.T("Play.RedumpTitle"), Loc.T("Play.RedumpMessage")))
             return false;
 

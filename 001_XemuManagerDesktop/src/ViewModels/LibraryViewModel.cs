@@ -352,7 +352,7 @@ public partial class LibraryViewModel : ObservableObject
         [
             Chip(LibraryFilter.All, Loc.T("Library.FilterAll", _all.Count)),
             Chip(LibraryFilter.Favorites, Loc.T("Library.FilterFavorites")),
-            Chip(LibraryFilter.Recent, Loc.T("Library.FilterRecent")),
+            Chip(LibraryFilter.RecentlyPlayed, Loc.T("Library.FilterRecent")),
             Chip(LibraryFilter.NeedsAttention, Loc.T("Library.FilterAttention"))
         ];
         EmptyText = EmptyMessage();
@@ -386,7 +386,7 @@ public partial class LibraryViewModel : ObservableObject
         return _filter switch
         {
             LibraryFilter.Favorites => Loc.T("Library.NoFavorites"),
-            LibraryFilter.Recent => Loc.T("Library.NoRecent"),
+            LibraryFilter.RecentlyPlayed => Loc.T("Library.NoRecent"),
             LibraryFilter.NeedsAttention => Loc.T("Library.AllFine"),
             _ => Loc.T("Library.NoGames")
         };

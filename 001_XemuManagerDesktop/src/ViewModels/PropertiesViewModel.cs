@@ -38,7 +38,7 @@ public static class SettingSections
                 [(Loc.T("Game.LastUsed"), "last_used"), .. Same("640x480", "720x480", "1280x720", "1280x800", "1280x960",
                                                 "1920x1080", "2560x1440", "2560x1600", "2560x1920", "3840x2160")],
                 () => s.StartupSize, v => s.StartupSize = v),
-            new ToggleSetting(Loc.T(""), Loc.T(""), () => s.Fullscreen, v => s.Fullscreen = v),
+            new ToggleSetting(Loc.T("Game.Fullscreen"), Loc.T("Game.FullscreenHint"), () => s.Fullscreen, v => s.Fullscreen = v),
             new ToggleSetting(Loc.T("Game.Exclusive"), Loc.T("Game.ExclusiveHint"),
                 () => s.ExclusiveFullscreen, v => s.ExclusiveFullscreen = v),
             new ToggleSetting(Loc.T("Game.Menubar"), Loc.T("Game.MenubarHint"),
