@@ -12,6 +12,9 @@ public class XemuTests : TestFiles
     {
         try
         {
+            Assert.Equal(["English", "Deutsch"], Loc.Languages.Select(l => l.Name));
+            Loc.Use("de-AT");
+            Assert.Equal(("de", "Spielen"), (Loc.Current.Code, Loc.T("Common.Play")));
             Loc.Use("EN-gb");
             Assert.Equal("en", Loc.Current.Code);
             Loc.Use("xx");
