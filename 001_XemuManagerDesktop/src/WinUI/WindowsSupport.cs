@@ -1,13 +1,16 @@
 /*
  * Watches volume devices through a WinRT DeviceWatcher and asks the library to recheck drives when
- * one appears or disappears, and opens folders through the Windows launcher. Start must run once
+ * one appears or disappears, opens folders through the Windows launcher and lets the user choose a
+ * folder with the system's folder picker on the program's window. Start must run once
  * to begin watching; additions reported before the initial enumeration completes are ignored,
  * since they are the devices already present.
  */
 using System;
 using System.Threading.Tasks;
 using Windows.Devices.Enumeration;
+using Windows.Storage.Pickers;
 using Windows.System;
+using WinRT.Interop;
 using XemuManager.Core.LibraryManager;
 using XemuManager.Core.Platform;
 
@@ -64,5 +67,20 @@ public class WindowsDriveNotifier : IDriveNotifier
 public class WindowsFolderOpener : IFolderOpener
 {
     public async Task OpenAsync(string folder) =>
-        await Launcher.LaunchFolderPathAsync(folder);
+        await Windows.System.Launcher.LaunchFolderPathAsync(folder);
+}
+
+/// <summary>Asks for a folder with the system's folder picker, over the program's window.</summary>
+public class WindowsFolderPicker : IFolderPicker
+{
+    public async Task<string?> PickAsync()
+    {
+        var picker = new FolderPicker();
+        picker.FileTypeFilter.Add("*");
+        // A picker started from a desktop program has to be told which window it belongs to.
+        var window = (Microsoft.UI.Xaml.Window)Microsoft.Maui.Controls.Application.Current!.Windows[0].Handler!.PlatformView!;
+        InitializeWithWindow.Initialize(picker, WindowNative.GetWindowHandle(window));
+        var folder = await picker.PickSingleFolderAsync();
+        return folder?.Path;
+    }
 }
