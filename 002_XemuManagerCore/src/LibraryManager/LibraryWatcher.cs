@@ -36,6 +36,8 @@ public sealed class LibraryWatcher : IDisposable
     /// against.
     /// </summary>
     private HashSet<string> _available = new(StringComparer.OrdinalIgnoreCase);
+    /// <summary>Set by Dispose, so a drive check still running then builds no new watchers.</summary>
+    private bool _disposed;
     
     private readonly Timer _quiet;
     private readonly Timer _drives;
@@ -83,9 +85,9 @@ public sealed class LibraryWatcher : IDisposable
     {
         lock (_lock)
         {
-            // Returns early when the folders that exist now are the same ones that existed at the
-            // last rebuild.
-            if (_available.SetEquals(_targets.Keys.Where(Directory.Exists))) return;
+            // Returns early once disposed, or when the folders that exist now are the same ones that
+            // existed at the last rebuild.
+            if (_disposed || _available.SetEquals(_targets.Keys.Where(Directory.Exists))) return;
             Restart();
         }
 
@@ -159,6 +161,7 @@ public sealed class LibraryWatcher : IDisposable
         _quiet.Dispose();
         lock (_lock)
         {
+            _disposed = true;
             foreach (var watcher in _watchers)
                 watcher.Dispose();
             _watchers.Clear();
