@@ -101,6 +101,8 @@ public class ViewModelTests : TestFiles
         var detail = new GameDetailViewModel(Profiles, Config, new GameLibrary(Database), Player(), new NoFolders(), _covers);
         detail.ApplyQueryAttributes(new Dictionary<string, object> { ["game"] = card });
         Assert.True(detail.UseGlobal);
+        var network = detail.Sections.Single(s => s.Title == Loc.T("Game.Network")).Items;
+        Assert.NotEqual(network[2].Hint, network[3].Hint);
 
         detail.UseGlobal = false;
         ((ChoiceSetting)detail.Sections[0].Items[0]).Index = 1;

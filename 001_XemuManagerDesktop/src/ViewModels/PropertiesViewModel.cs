@@ -87,7 +87,7 @@ public static class SettingSections
                 () => s.NetworkBackend, v => s.NetworkBackend = v),
             new TextSetting(Loc.T("Game.UdpBind"), Loc.T("Game.UdpBindHint"), "0.0.0.0:9368",
                 () => s.UdpBindAddress, v => s.UdpBindAddress = v),
-            new TextSetting(Loc.T("Game.UdpRemote"), Loc.T("Game.UdpBindHint"), "1.2.3.4:9368",
+            new TextSetting(Loc.T("Game.UdpRemote"), Loc.T("Game.UdpRemoteHint"), "1.2.3.4:9368",
                 () => s.UdpRemoteAddress, v => s.UdpRemoteAddress = v),
             new TextSetting(Loc.T("Game.Interface"), Loc.T("Game.InterfaceHint"), Loc.T("Game.AdapterName"),
                 () => s.NetworkInterface, v => s.NetworkInterface = v),
