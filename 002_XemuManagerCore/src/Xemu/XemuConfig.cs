@@ -8,8 +8,8 @@
 using Microsoft.Extensions.Options;
 using System.Reflection;
 using XemuManager.Core.LibraryManager;
-using Toml = Tomlyn.Toml;
-using TomlModel = Tomlyn.Model.TomlTable;
+using Tomlyn;
+using Tomlyn.Model;
 
 namespace XemuManager.Core.Xemu;
 
@@ -34,7 +34,7 @@ public class XemuConfig(IOptions<XemuOptions> options, LibraryDatabase database)
     /// </summary>
     public GameSettings ReadGlobal()
     {
-        TomlModel table = Load(GlobalPath);
+        TomlTable table = Load(GlobalPath);
         GameSettings settings = new();
 
         foreach ((PropertyInfo property, string key) in Mapped())
@@ -61,7 +61,7 @@ public class XemuConfig(IOptions<XemuOptions> options, LibraryDatabase database)
     /// </summary>
     public string Prepare(string gameKey, GameSettings? settings)
     {
-        TomlModel global = Load(GlobalPath);
+        TomlTable global = Load(GlobalPath);
 
         // Forced off on every launch, whatever the file held.
         Set(global, "general.show_welcome", false);
@@ -86,9 +86,9 @@ public class XemuConfig(IOptions<XemuOptions> options, LibraryDatabase database)
                 Set(global, key, value is int i ? (long)i : value);
 
         // A key k gives configs/k.toml beside the install directory, resolved to an absolute path.
-        string path2 = Path.GetFullPath(Path.Combine(GamesDirectory, gameKey + ".toml"));
-        Save(path2, global);
-        return path2;
+        string gamePath = Path.GetFullPath(Path.Combine(GamesDirectory, gameKey + ".toml"));
+        Save(gamePath, global);
+        return gamePath;
     }
 
     /// <summary>
@@ -96,7 +96,7 @@ public class XemuConfig(IOptions<XemuOptions> options, LibraryDatabase database)
     /// </summary>
     public List<string> MissingSystemFiles()
     {
-        TomlModel global = Load(GlobalPath);
+        TomlTable global = Load(GlobalPath);
 
         return SystemFiles
             .Where(file =>
@@ -124,10 +124,10 @@ public class XemuConfig(IOptions<XemuOptions> options, LibraryDatabase database)
             .Where(x => x.Attribute is not null)
             .Select(x => (x.Property, x.Attribute!.Key));
 
-    private static TomlModel Load(string path) =>
+    private static TomlTable Load(string path) =>
         File.Exists(path) ? Toml.ToModel(File.ReadAllText(path)) : [];
 
-    private static void Save(string path, TomlModel table)
+    private static void Save(string path, TomlTable table)
     {
         Directory.CreateDirectory(Path.GetDirectoryName(path)!);
         File.WriteAllText(path, Toml.FromModel(table));
@@ -137,13 +137,13 @@ public class XemuConfig(IOptions<XemuOptions> options, LibraryDatabase database)
     /// Any missing or non-table segment before the last yields null, the same as a missing final
     /// key.
     /// </summary>
-    private static object? Get(TomlModel table, string key)
+    private static object? Get(TomlTable table, string key)
     {
         string[] parts = key.Split('.');
 
         foreach (string part in parts[..^1])
         {
-            if (!table.TryGetValue(part, out object? sub) || sub is not TomlModel t)
+            if (!table.TryGetValue(part, out object? sub) || sub is not TomlTable t)
                 return null;
 
             table = t;
@@ -153,14 +153,14 @@ public class XemuConfig(IOptions<XemuOptions> options, LibraryDatabase database)
     }
 
     // Tables missing along the way are created.
-    private static void Set(TomlModel table, string key, object value)
+    private static void Set(TomlTable table, string key, object value)
     {
         string[] parts = key.Split('.');
 
         foreach (string part in parts[..^1])
         {
             // A value that is not a table is replaced by an empty table, discarding it.
-            if (!table.TryGetValue(part, out object? sub) || sub is not TomlModel t)
+            if (!table.TryGetValue(part, out object? sub) || sub is not TomlTable t)
                 table[part] = t = [];
 
             table = t;
