@@ -2,6 +2,8 @@
  * Keeps the interface language in preferences and hands it to Loc. Changing the language rebuilds
  * the whole shell, because pages read their text only when they are created.
  */
+using XemuManager.Core.Localization;
+
 namespace XemuManager.Desktop;
 
 /// <summary>Picks the interface language, keeps it between launches and
@@ -12,14 +14,14 @@ public static class AppLanguage
 
     /// <summary>Applies the saved language, the system one otherwise.</summary>
     public static void LoadSaved() =>
-        Core.Localization.Loc.Use(Preferences.Default.Get(
+        Loc.Use(Preferences.Default.Get(
             PreferenceKey, System.Globalization.CultureInfo.CurrentUICulture.Name));
 
     /// <summary>Switches language and restarts the shell.</summary>
     public static async Task ChangeAsync(string code)
     {
         Preferences.Default.Set(PreferenceKey, code);
-        XemuManager.Core.Localization.Loc.Use(code);
+        Loc.Use(code);
         // A new shell recreates every page, so each TrExtension text is looked up again in the new
         // language.
         Application.Current!.Windows[0].Page = new AppShell();
@@ -29,7 +31,7 @@ public static class AppLanguage
 
     /// <summary>Reading direction for the current language.</summary>
     public static FlowDirection Direction =>
-        XemuManager.Core.Localization.Loc.Current.IsRightToLeft
+        Loc.Current.IsRightToLeft
             ? FlowDirection.RightToLeft
             : FlowDirection.LeftToRight;
 }

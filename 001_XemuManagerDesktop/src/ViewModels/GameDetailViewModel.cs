@@ -19,7 +19,6 @@ using XemuManager.Core.LibraryManager;
 using XemuManager.Core.Localization;
 using XemuManager.Core.Platform;
 using XemuManager.Core.Xemu;
-using FilePickerOptions = Microsoft.Maui.Storage.PickOptions;
 
 namespace XemuManager.Desktop.ViewModels;
 
@@ -199,7 +198,7 @@ public partial class GameDetailViewModel : ObservableObject, IQueryAttributable
             return;
         try
         {
-            var picked = await FilePicker.Default.PickAsync(new FilePickerOptions
+            var picked = await FilePicker.Default.PickAsync(new PickOptions
             {
                 PickerTitle = Loc.T("Detail.PickCover"),
                 FileTypes = FileTypes.Of(".jpg", ".jpeg", ".png"),

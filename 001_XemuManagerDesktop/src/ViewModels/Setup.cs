@@ -61,11 +61,11 @@ public partial class SetupViewModel : ObservableObject
         _database = database;
         Items =
         [
-            new SystemFileItem("mcpx", Loc.T("Setup.BootRom"), Loc.T("Setup.BootRomHint"),
+            new SystemFileItem(SystemFile.BootRom, Loc.T("Setup.BootRom"), Loc.T("Setup.BootRomHint"),
                 [".bin", ".rom"]),
-            new SystemFileItem("bios", Loc.T("Setup.Bios"), Loc.T("Setup.BiosHint"),
+            new SystemFileItem(SystemFile.Bios, Loc.T("Setup.Bios"), Loc.T("Setup.BiosHint"),
                 [".bin", ".rom"]),
-            new SystemFileItem("hdd", Loc.T("Setup.HardDisk"), Loc.T("Setup.HardDiskHint"),
+            new SystemFileItem(SystemFile.HardDisk, Loc.T("Setup.HardDisk"), Loc.T("Setup.HardDiskHint"),
                 [".qcow2", ".img"]),
         ];
     }
