@@ -10,7 +10,6 @@ public static class Dialogs
 {
     public static Task AlertAsync(string title, string message)
     {
-        var page = Shell.Current;
-        return page.DisplayAlertAsync(title, message, Loc.T("Common.Ok"));
+        return Shell.Current.DisplayAlertAsync(title, message, Loc.T("Common.Ok"));
     }
 }

@@ -68,8 +68,7 @@ public class GamePlayer(GameRunner runner, XemuInstaller installer, XemuConfig c
 
     static Task<bool> AskAsync(string title, string message)
     {
-        var page = Shell.Current;
-        return page.DisplayAlertAsync(title, message,
+        return Shell.Current.DisplayAlertAsync(title, message,
             Loc.T("Play.StartAnyway"), Loc.T("Common.Cancel"));
     }
 }

@@ -39,8 +39,7 @@ public class UpdateCheck(XemuInstaller installer)
             if (latest == installed)
                 return;
 
-            var page = Shell.Current;
-            if (await page.DisplayAlertAsync(Loc.T("Update.Title", latest), Loc.T("Update.Message", installed),
+            if (await Shell.Current.DisplayAlertAsync(Loc.T("Update.Title", latest), Loc.T("Update.Message", installed),
                     Loc.T("Update.Open"), Loc.T("Update.Later")))
                 await Shell.Current.GoToAsync($"//{nameof(Views.EmulatorPage)}");
         }
