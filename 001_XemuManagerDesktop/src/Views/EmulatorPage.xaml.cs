@@ -2,16 +2,18 @@
  * Builds the emulator page, makes the injected view model its binding source, and has that view
  * model read the installed version each time the page appears.
  */
+using XemuManager.Desktop.ViewModels;
+
 namespace XemuManager.Desktop.Views
 {
-    public partial class EmulatorPage : global::Microsoft.Maui.Controls.ContentPage
+    public partial class EmulatorPage : ContentPage
     {
-        private readonly global::XemuManager.Desktop.ViewModels.EmulatorViewModel _viewModel;
+        private readonly EmulatorViewModel _viewModel;
 
-        public EmulatorPage(XemuManager.Desktop.ViewModels.EmulatorViewModel viewModel)
+        public EmulatorPage(EmulatorViewModel viewModel)
         {
-            this.InitializeComponent();
-            this.BindingContext = (_viewModel = viewModel);
+            InitializeComponent();
+            BindingContext = _viewModel = viewModel;
         }
         protected override void OnAppearing()
         {

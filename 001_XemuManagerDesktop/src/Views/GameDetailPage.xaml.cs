@@ -2,16 +2,18 @@
  * Builds the game detail page, makes the injected view model its binding source, and has that
  * view model show the stored stats again each time the page appears.
  */
+using XemuManager.Desktop.ViewModels;
+
 namespace XemuManager.Desktop.Views
 {
-    public partial class GameDetailPage : global::Microsoft.Maui.Controls.ContentPage
+    public partial class GameDetailPage : ContentPage
     {
-        private readonly global::XemuManager.Desktop.ViewModels.GameDetailViewModel _viewModel;
+        private readonly GameDetailViewModel _viewModel;
 
-        public GameDetailPage(XemuManager.Desktop.ViewModels.GameDetailViewModel viewModel)
+        public GameDetailPage(GameDetailViewModel viewModel)
         {
-            this.InitializeComponent();
-            this.BindingContext = (_viewModel = viewModel);
+            InitializeComponent();
+            BindingContext = _viewModel = viewModel;
         }
         protected override void OnAppearing()
         {

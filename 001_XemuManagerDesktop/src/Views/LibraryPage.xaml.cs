@@ -2,16 +2,18 @@
  * Builds the library page, makes the injected view model its binding source, and has that view
  * model rescan or refresh each time the page appears.
  */
+using XemuManager.Desktop.ViewModels;
+
 namespace XemuManager.Desktop.Views
 {
-    public partial class LibraryPage : global::Microsoft.Maui.Controls.ContentPage
+    public partial class LibraryPage : ContentPage
     {
-        private readonly global::XemuManager.Desktop.ViewModels.LibraryViewModel _viewModel;
+        private readonly LibraryViewModel _viewModel;
 
-        public LibraryPage(XemuManager.Desktop.ViewModels.LibraryViewModel viewModel)
+        public LibraryPage(LibraryViewModel viewModel)
         {
-            this.InitializeComponent();
-            this.BindingContext = (_viewModel = viewModel);
+            InitializeComponent();
+            BindingContext = _viewModel = viewModel;
         }
         protected override async void OnAppearing()
         {

@@ -2,18 +2,20 @@
  * Builds the settings page, makes the injected view model its binding source, and has that view
  * model reload each time the page appears.
  */
+using XemuManager.Desktop.ViewModels;
+
 namespace XemuManager.Desktop.Views
 {
-    public partial class SettingsPage : global::Microsoft.Maui.Controls.ContentPage
+    public partial class SettingsPage : ContentPage
     {
-        private readonly global::XemuManager.Desktop.ViewModels.SettingsViewModel _viewModel;
+        private readonly SettingsViewModel _viewModel;
 
-        public SettingsPage(XemuManager.Desktop.ViewModels.SettingsViewModel viewModel)
+        public SettingsPage(SettingsViewModel viewModel)
         {
-            this.InitializeComponent();
+            InitializeComponent();
             // The field holds the same instance the XAML binds to, so Load in OnAppearing
             // refreshes what the page displays.
-            this.BindingContext = (_viewModel = viewModel);
+            BindingContext = _viewModel = viewModel;
         }
         protected override void OnAppearing()
         {

@@ -2,16 +2,18 @@
  * Builds the system files page, makes the injected view model its binding source, and has that
  * view model check the files again each time the page appears.
  */
+using XemuManager.Desktop.ViewModels;
+
 namespace XemuManager.Desktop.Views
 {
-    public partial class SetupPage : global::Microsoft.Maui.Controls.ContentPage
+    public partial class SetupPage : ContentPage
     {
-        private readonly global::XemuManager.Desktop.ViewModels.SetupViewModel _viewModel;
+        private readonly SetupViewModel _viewModel;
 
-        public SetupPage(XemuManager.Desktop.ViewModels.SetupViewModel viewModel)
+        public SetupPage(SetupViewModel viewModel)
         {
-            this.InitializeComponent();
-            this.BindingContext = (_viewModel = viewModel);
+            InitializeComponent();
+            BindingContext = _viewModel = viewModel;
         }
         protected override void OnAppearing()
         {
